@@ -26,9 +26,9 @@ public partial class Search_Gpi : System.Web.UI.Page
     {
         if (!IsPostBack)
         {
-            foreach (TableCell tc in ResultTable.Rows[0].Cells)
+            foreach (TableCell headerCell in ResultTable.Rows[0].Cells)
             {
-                tc.Attributes.Add("style", "background-image:url(images/20100729wj_xxgk_19.jpg);color:black");
+                headerCell.Attributes.Add("style", "background-image:url(images/20100729wj_xxgk_19.jpg);color:black");
             }
             string title;
             string pubTime;
