@@ -30,9 +30,7 @@ public class GetDocument : System.Web.UI.Page, System.Web.SessionState.IRequires
     }
 
     protected void Page_Load(object sender, System.EventArgs e) {
-        // Each row is wrapped in its own one-element array, and titles are not escaped. The client
-        // must read this exact shape rather than strict JSON.
-        string ss = "{\"Results:\"";
+        string ss = "{\"Results\":[";
 
         string str = "select top 10 id,title,template,case when year(times)<1950 then pubtime else times end as pub "
             + "from document where statusid=9 order by id desc";
@@ -42,17 +40,17 @@ public class GetDocument : System.Web.UI.Page, System.Web.SessionState.IRequires
         if (dt != null && dt.Rows.Count > 0) {
             for (int i = 0; i < dt.Rows.Count; i++) {
                 if (i == 0) {
-                    ss = ss + "[{\"ID\":\"" + dt.Rows[i]["id"].ToString() + "\",\"TITLE\":\"" + dt.Rows[i]["title"].ToString() + "\"," +
-                    "\"Template\":\"" + dt.Rows[i]["template"].ToString().ToLower() + "\",\"PUB\":\"" + Convert.ToDateTime(dt.Rows[i]["pub"].ToString()).ToString("yyyy-MM-dd") + "\"}]";
+                    ss = ss + "{\"ID\":\"" + dt.Rows[i]["id"].ToString() + "\",\"TITLE\":\"" + HttpUtility.JavaScriptStringEncode(dt.Rows[i]["title"].ToString()) + "\"," +
+                    "\"Template\":\"" + dt.Rows[i]["template"].ToString().ToLower() + "\",\"PUB\":\"" + Convert.ToDateTime(dt.Rows[i]["pub"].ToString()).ToString("yyyy-MM-dd") + "\"}";
 
                 }
                 else {
-                    ss = ss + ",[{\"ID\":\"" + dt.Rows[i]["id"].ToString() + "\",\"TITLE\":\"" + dt.Rows[i]["title"].ToString() + "\"," +
-                    "\"Template\":\"" + dt.Rows[i]["template"].ToString().ToLower() + "\",\"PUB\":\"" + Convert.ToDateTime(dt.Rows[i]["pub"].ToString()).ToString("yyyy-MM-dd") + "\"}]";
+                    ss = ss + ",{\"ID\":\"" + dt.Rows[i]["id"].ToString() + "\",\"TITLE\":\"" + HttpUtility.JavaScriptStringEncode(dt.Rows[i]["title"].ToString()) + "\"," +
+                    "\"Template\":\"" + dt.Rows[i]["template"].ToString().ToLower() + "\",\"PUB\":\"" + Convert.ToDateTime(dt.Rows[i]["pub"].ToString()).ToString("yyyy-MM-dd") + "\"}";
                 }
             }
         }
-        ss = ss + "}";
+        ss = ss + "]}";
         Response.Write(ss);
     }
 

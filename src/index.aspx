@@ -1,0 +1,8 @@
+<%@ Page Language="C#" Inherits="_index" %>
+<!DOCTYPE html>
+<html>
+<head id="Head1" runat="server"><meta charset="utf-8" /><title>政府信息公开目录</title><script src="gpi.js"></script></head>
+<body>
+<!-- #include file="ChannelList.inc" -->
+</body>
+</html>
