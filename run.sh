@@ -6,6 +6,7 @@ cd "$(dirname "$0")"
 build() {
     dotnet build src/Backend.csproj
     dotnet build stubs/SqlServer/SqlServer.csproj
+    dotnet build tests
 }
 
 # PostgreSQL with the sample InfoSendSystem database made afresh, the SQL Server stand-in, Mono's
@@ -51,9 +52,7 @@ case "$1" in
             sleep 1
         done
         curl -sf -o /dev/null http://127.0.0.1:8080/test.aspx
-        if [ -d tests ]; then
-            dotnet test tests
-        fi
+        dotnet test tests
         ;;
     *) echo "usage: bash run.sh build|start|test"; exit 2 ;;
 esac
