@@ -93,12 +93,7 @@ public class T : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionSta
                     keys = keys + "," + sArrayKey[i].Trim();
                 }
             }
-            try {
-                FileNo = dt.Rows[0]["fileNo"].ToString();
-            }
-            catch {
-                FileNo = dt.Rows[0]["fileNo"].ToString();
-            }
+            FileNo = dt.Rows[0]["fileNo"].ToString();
             title = dt.Rows[0]["title"].ToString();
 
 
