@@ -177,7 +177,6 @@ public class T2 : System.Web.UI.Page, System.Web.SessionState.IRequiresSessionSt
                         n++;
                         string strNo = "";
                         string strCby = "";
-                        string strOpen = "";
                         string[] str = strAry1[i].ToString().Split('#');
 
                         if (str.Length == 5)
