@@ -267,7 +267,7 @@ public partial class Search_Gpi : System.Web.UI.Page
     #region Private Functions
     private string GetChildren_Column(int columnId)
     {
-        string t = "";
+        string childrenColumn = "";
 
         try
         {
@@ -275,18 +275,16 @@ public partial class Search_Gpi : System.Web.UI.Page
 
             DataTable dt = db.SqlExecuteDataTable(cnnStr, sql);
 
-            string t2 = "";
+            string grandchildrenColumn = "";
 
             foreach (DataRow dr in dt.Rows)
             {
-                t2 = "";
+                childrenColumn = childrenColumn + ((childrenColumn == "") ? dr["id"] : ("," + dr["id"]));
 
-                t = t + ((t == "") ? dr["id"] : ("," + dr["id"]));
+                grandchildrenColumn = this.GetChildren_Column(Convert.ToInt32(dr["id"]));
 
-                t2 = this.GetChildren_Column(Convert.ToInt32(dr["id"]));
-
-                if (t2 != "")
-                    t = t + "," + t2;
+                if (grandchildrenColumn != "")
+                    childrenColumn = childrenColumn + "," + grandchildrenColumn;
 
             }
 
@@ -298,7 +296,7 @@ public partial class Search_Gpi : System.Web.UI.Page
             throw new Exception(ex.Message);
         }
 
-        return t;
+        return childrenColumn;
     }
     #endregion
     #endregion
